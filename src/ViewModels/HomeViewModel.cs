@@ -1,0 +1,348 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Threading.Tasks;
+using TimeInOffice.Helper;
+using TimeInOffice.Models;
+using TimeInOffice.Views;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace TimeInOffice.ViewModels
+{
+    public class HomeViewModel : BaseViewModel
+    {
+        private string _totalTime = "--:--:--";
+        private string _inTime = "-- : --";
+        private string _outTime = "-- : --";
+        private string _dateTimeNow;
+        private string _greeting = "";
+        System.Globalization.CultureInfo cultureInfo = new System.Globalization.CultureInfo("en-US");
+        private string _remainingHours = "-- : --";
+        private List<WorkHistoryModel> _listOfWorkHistory = new List<WorkHistoryModel>();
+        private List<WorkingAndPendingHoursModel> _chartsData = new List<WorkingAndPendingHoursModel>();
+        private string _monday = "";
+        private string _tuesday = "";
+        private string _wednesday = "";
+        private string _thursday = "";
+        private string _friday = "";
+        private string _saturday = "";
+        private string _sunday = "";
+        private string _totalInThisWeek = "";
+        DateTime MinValue = DateTime.MinValue;
+        private List<TimeRecord> _timeRecordList = new List<TimeRecord>();
+        TimeSpan tp;
+        string toDo;
+        double totalWeek;
+        double avgForWeek;
+        List<TimeLog> timeLogs = new List<TimeLog>();
+        public HomeViewModel()
+        {
+            Today();
+            MessagingCenter.Subscribe<AddMissingTimesPopup>(this, "LOAD_DATA", (obj) =>
+            {
+                LoadData();
+            });
+            LoadData();
+
+        }
+
+        public async Task LoadData()
+        {
+            IsBusy = true;
+
+            Calendar cal = cultureInfo.Calendar;
+            double weeklyTotal = 0;
+            CalendarWeekRule myCalendarWeekRule = cultureInfo.DateTimeFormat.CalendarWeekRule;
+            DayOfWeek myFirstDOW = cultureInfo.DateTimeFormat.FirstDayOfWeek;
+
+            timeLogs = await App.Database.GetAllTimeLogs();
+            toDo = await SecureStorage.GetAsync("workingHours");            
+            avgForWeek = (Convert.ToDouble(toDo) / 5 )* 60;
+            int wn = cal.GetWeekOfYear(DateTime.Now,
+                                         myCalendarWeekRule,
+                                         myFirstDOW);
+            foreach (var timeRecord in timeLogs)
+            {
+                int timeLogWeek = cal.GetWeekOfYear(timeRecord.InTime,
+                                         myCalendarWeekRule,
+                                         myFirstDOW);
+                if (wn == timeLogWeek)
+                {
+                    if (MinValue != timeRecord.InTime && MinValue != timeRecord.OutTime)
+                    {
+                        weeklyTotal = Convert.ToInt32(timeRecord.OutTime.Subtract(timeRecord.InTime).TotalMinutes) + (weeklyTotal);
+                    }
+                }
+            }
+            TimeSpan times = TimeSpan.FromMinutes(weeklyTotal);
+            TotalInthisWeek = string.Format("{0:00}:{1:00}", (int)times.TotalHours, times.Minutes);
+            totalWeek = weeklyTotal;
+            double completed = (weeklyTotal / (double.Parse(toDo) * 60)) * 100;
+            double pending = 100 - completed;
+            if (GlobleVariables.IsExited)
+            {
+                chartDataList = new List<WorkingAndPendingHoursModel>{
+                                new WorkingAndPendingHoursModel{Hours = pending, Lable="Pending for this week"},
+                                new WorkingAndPendingHoursModel{Hours = completed, Lable="Completed in this week"}
+                };
+            }
+            TimeSpan time = TimeSpan.FromMinutes((double.Parse(toDo) * 60) - weeklyTotal);
+            RemainingHours = string.Format("{0:00}:{1:00}", (int)time.TotalHours, time.Minutes);
+            IsBusy = false;
+        }
+        public List<WorkHistoryModel> WorkHistoryList
+        {
+            get { return _listOfWorkHistory; }
+            set
+            {
+                _listOfWorkHistory = value;
+                OnPropertyChanged("WorkHistoryList");
+            }
+        }
+
+        public List<WorkingAndPendingHoursModel> chartDataList
+        {
+            get { return _chartsData; }
+            set
+            {
+                _chartsData = value;
+                OnPropertyChanged("chartDataList");
+            }
+        }
+        public string RemainingHours
+        {
+            get { return _remainingHours; }
+            set
+            {
+                _remainingHours = value;
+                OnPropertyChanged("RemainingHours");
+            }
+        }
+        public string TotalInthisWeek
+        {
+            get { return _totalInThisWeek; }
+            private set
+            {
+                _totalInThisWeek = value;
+                OnPropertyChanged("TotalInthisWeek");
+            }
+        }
+        public string MondayCount
+        {
+            get { return _monday; }
+            private set
+            {
+                _monday = value;
+                OnPropertyChanged("MondayCount");
+            }
+        }
+        public string TuesdayCount
+        {
+            get { return _tuesday; }
+            private set
+            {
+                _tuesday = value;
+                OnPropertyChanged("TuesdayCount");
+            }
+        }
+        public string WednesDayCount
+        {
+            get { return _wednesday; }
+            private set
+            {
+                _wednesday = value;
+                OnPropertyChanged("WednesDayCount");
+            }
+        }
+        public string ThursdayCount
+        {
+            get { return _thursday; }
+            private set
+            {
+                _thursday = value;
+                OnPropertyChanged("ThursdayCount");
+            }
+        }
+        public string FridayCount
+        {
+            get { return _friday; }
+            private set
+            {
+                _friday = value;
+                OnPropertyChanged("FridayCount");
+            }
+        }
+        public string SaturdayCount
+        {
+            get { return _saturday; }
+            private set
+            {
+                _saturday = value;
+                OnPropertyChanged("SaturdayCount");
+            }
+        }
+        public string SundayCount
+        {
+            get { return _sunday; }
+            private set
+            {
+                _sunday = value;
+                OnPropertyChanged("SundayCount");
+            }
+        }
+        public string Greeting
+        {
+            get { return _greeting; }
+            private set
+            {
+                _greeting = value;
+                OnPropertyChanged("Greeting");
+            }
+        }
+        public string DateTimeNow
+        {
+            get { return _dateTimeNow; }
+            private set
+            {
+                _dateTimeNow = value;
+                OnPropertyChanged("DateTimeNow");
+            }
+        }
+        public string TotalTime
+        {
+            get { return _totalTime; }
+            private set
+            {
+                _totalTime = value;
+                OnPropertyChanged("TotalTime");
+            }
+        }
+        public string InTime
+        {
+            get { return _inTime; }
+            private set
+            {
+                _inTime = value;
+                OnPropertyChanged("InTime");
+            }
+        }
+        public string OutTime
+        {
+            get { return _outTime; }
+            private set
+            {
+                _outTime = value;
+                OnPropertyChanged("OutTime");
+            }
+        }
+        internal void ImInTapped()
+        {
+            TimeLog temp1 = new TimeLog
+            {
+                InTime = DateTime.Now,
+                DateOnly = DateTime.Now.Date.ToString()
+            };
+            App.Database.SaveTimeLog(temp1);
+            StatCounting();
+        }
+        internal void ImOutTapped()
+        {
+            StopCounting();
+        }
+        private async void Today()
+        {
+            DateTimeNow = DateTime.Now.ToString("ddd, dd MMM yyy");
+            int Now = DateTime.Now.Hour;
+            var username = await SecureStorage.GetAsync("username");            
+            username = username ?? "";
+            if (Now >= 2 && Now < 12)
+            {
+                Greeting = "Good Morning! " + username;
+            }
+            else if (Now >= 12 && Now < 16)
+            {
+                Greeting = "Good Afternoon! " + username;
+            }
+            else if (Now >= 16 && Now < 19)
+            {
+                Greeting = "Good Evening! " + username;
+            }
+            else if (Now >= 19 && Now < 23)
+            {
+                Greeting = "Good Night! " + username;
+            }
+            else
+            {
+                Greeting = "Hello there! " + username;
+            }
+        }
+        public async Task TotalTimer()
+        {
+            TimeLog LatestInTime = await App.Database.GetLastTimeLog();
+            InTime = LatestInTime.InTime.ToString("hh:mm tt");
+            double totalWeekInMinutes = (double.Parse(toDo) * 60);
+            do
+            {
+                var timesp = DateTime.Now.Subtract(LatestInTime.InTime);
+                TotalTime = string.Format("{0:00}:{1:00}:{2:00}", (int)timesp.TotalHours, timesp.Minutes, timesp.Seconds);
+                TimeSpan times = TimeSpan.FromMinutes(totalWeek + timesp.TotalMinutes);
+                TotalInthisWeek = string.Format("{0:00}:{1:00}", (int)times.TotalHours, times.Minutes);
+                TimeSpan time = TimeSpan.FromMinutes(totalWeekInMinutes - times.TotalMinutes);
+                RemainingHours = string.Format("{0:00}:{1:00}", (int)time.TotalHours, time.Minutes);
+                await Task.Delay(1000);
+                updateChart(timesp);
+            }
+            while (!GlobleVariables.IsExited);
+            var toast = DependencyService.Get<Plugin.Toasts.IToastNotificator>();
+            var options = new Plugin.Toasts.NotificationOptions
+            {
+                Title = "Goodbye!",
+                Description = "See you again.."
+            };
+            await toast.Notify(options);
+            System.Console.WriteLine("Stoped");
+        }
+        private void StatCounting()
+        {
+            GlobleVariables.IsExited = false;
+            TotalTimer();
+        }
+        private void StopCounting()
+        {
+            GlobleVariables.IsExited = true;
+            Finalize();
+        }
+        private async Task Finalize()
+        {
+            IsBusy = true;
+            DateTime outtime = DateTime.Now;
+            OutTime = outtime.ToString("hh:mm tt");
+            TimeLog LatestInTime = await App.Database.GetLastTimeLog();
+            tp = outtime.Subtract(LatestInTime.InTime);
+            TotalTime = string.Format("{0:00}:{1:00}", (int)tp.TotalHours, tp.Minutes);
+            LatestInTime.OutTime = outtime;
+            await App.Database.UpdateTimeLog(LatestInTime);
+            GlobleVariables.IsExited = true;
+            await LoadData();
+        }
+        async void updateChart(TimeSpan _ts)
+        {
+            double completed = _ts.TotalMinutes / (avgForWeek) * 100;
+            double pending = 100 - completed;
+            if (pending < 0)
+            {
+                chartDataList = new List<WorkingAndPendingHoursModel>{
+                                new WorkingAndPendingHoursModel{Hours = 100, Lable="You have completed ideal working hours for today"}
+                };
+            }
+            else
+            {
+                chartDataList = new List<WorkingAndPendingHoursModel>{
+                                new WorkingAndPendingHoursModel{Hours = pending, Lable="Pending for today"},
+                                new WorkingAndPendingHoursModel{Hours = completed, Lable="Completed in today"}
+                };
+            }
+        }
+    }
+}
