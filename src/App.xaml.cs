@@ -29,11 +29,11 @@ namespace TimeInOffice
             var version = Plugin.VersionTracking.CrossVersionTracking.Current;
 
             // The start page is chosen once, here: a missing or empty stored user name opens
-            // Welcome, and any other value opens MainPage.
+            // CaptureUsernameAndWh, and any other value opens MainPage.
             string username = SecureStorage.GetAsync("username").Result;
 
             if ( string.IsNullOrEmpty(username))
-                MainPage = new Welcome();
+                MainPage = new CaptureUsernameAndWh();
             else
                 MainPage = new MainPage();
 

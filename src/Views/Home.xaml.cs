@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Rg.Plugins.Popup.Extensions;
 using Syncfusion.SfChart.XForms;
 using TimeInOffice.Models;
-using TimeInOffice.Shared;
 using TimeInOffice.ViewModels;
-using TimeInOffice.Views.PopUps;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
