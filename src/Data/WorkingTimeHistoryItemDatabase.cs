@@ -18,9 +18,9 @@ namespace TimeInOffice.Data
             database = new SQLiteAsyncConnection(dbPath);
             CreateTable();
         }
-        async Task CreateTable()
+        void CreateTable()
         {
-            await database.CreateTableAsync<TimeLog>();
+            database.CreateTablesAsync<TimeLog, TimeRecord>().Wait();
         }
         public Task<List<TimeRecord>> GetItemsAsync()
         {

@@ -9,12 +9,6 @@ using Xamarin.Forms;
 
 namespace Syncfusion.ListView.XForms
 {
-    public enum SwipeDirection
-    {
-        Left,
-        Right
-    }
-
     public class SfListView : ContentView
     {
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(SfListView), null,
