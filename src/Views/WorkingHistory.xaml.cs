@@ -63,7 +63,7 @@ namespace TimeInOffice.Views
 
             if (_timeRecordList.Count > 0)
             { 
-                List<List<TimeLog>> lists = _timeRecordList.GroupBy(u => u.InTime).Select(grp => grp.ToList()).ToList();
+                List<List<TimeLog>> lists = _timeRecordList.GroupBy(u => u.InTime.Date).Select(grp => grp.ToList()).ToList();
                 var CalWeekRule = cultureInfo.DateTimeFormat.CalendarWeekRule;
                 var FirstDayOfWeek = cultureInfo.DateTimeFormat.FirstDayOfWeek;
                 int weekNumber = 0;
