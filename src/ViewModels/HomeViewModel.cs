@@ -236,14 +236,14 @@ namespace TimeInOffice.ViewModels
                 OnPropertyChanged("OutTime");
             }
         }
-        internal void ImInTapped()
+        internal async void ImInTapped()
         {
             TimeLog temp1 = new TimeLog
             {
                 InTime = DateTime.Now,
                 DateOnly = DateTime.Now.Date.ToString()
             };
-            App.Database.SaveTimeLog(temp1);
+            await App.Database.SaveTimeLog(temp1);
             StatCounting();
         }
         internal void ImOutTapped()
