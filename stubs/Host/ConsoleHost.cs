@@ -228,7 +228,7 @@ namespace TimeInOffice.Host
             var parts = new List<string>();
             foreach (var child in ((IElementController)content).LogicalChildren)
                 Walk(child, parts);
-            target.Text = string.Join(" ", parts.Where(part => !part.StartsWith("[")));
+            target.Text = string.Join("  ", parts.Where(part => !part.StartsWith("[")));
             lines.Add($"[{number}] " + string.Join("  ", parts));
         }
     }
