@@ -59,7 +59,7 @@ namespace TimeInOffice.Host
             host.Loop.Invoke(() => host.App.SendSleep());
         }
 
-        public void Say(string text) => said.AppendLine(text);
+        internal void Say(string text) => said.AppendLine(text);
 
         public string Start()
         {
@@ -139,7 +139,7 @@ namespace TimeInOffice.Host
             return targets.FirstOrDefault(t => t.Name == x) ?? targets.FirstOrDefault(t => t.Text == x);
         }
 
-        public static Page TopPage()
+        static Page TopPage()
         {
             if (PopupNavigation.PopupStack.Count > 0)
                 return PopupNavigation.PopupStack.Last();

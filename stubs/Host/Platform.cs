@@ -20,7 +20,7 @@ namespace TimeInOffice.Host
         readonly BlockingCollection<(SendOrPostCallback Work, object State)> queue = new BlockingCollection<(SendOrPostCallback, object)>();
 
         // How long the loop must stay idle before the app's async work counts as settled.
-        public static TimeSpan Quiet = TimeSpan.FromMilliseconds(300);
+        static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(300);
 
         public Thread Thread { get; private set; } = Thread.CurrentThread;
 
