@@ -31,6 +31,9 @@ namespace TimeInOffice.Tests
             phone.Act("type entName Ann");
             Assert.Contains("Please enter a valid number of working hours.", phone.Act("tap Next"));
             phone.Act("answer OK");
+            phone.Act("type entWorkingHours forty");
+            Assert.Contains("Please enter a valid number of working hours.", phone.Act("tap Next"));
+            phone.Act("answer OK");
             phone.Act("type entWorkingHours 40");
             Assert.Contains("Please enter a valid number of minimum working hours.", phone.Act("tap Next"));
             phone.Act("answer OK");
@@ -54,12 +57,12 @@ namespace TimeInOffice.Tests
         [Fact]
         public void ClockInCountsAndClockOutAsksThenSaves()
         {
-            var phone = Install(weeklyHours: "40", dailyHours: "7");
+            var phone = Install(weeklyHours: "37.5", dailyHours: "7.5");
             Assert.Contains("outBtn", phone.Act("tap inBtn"));
             var open = App.Database.GetLastTimeLog().Result;
             Assert.InRange(DateTime.Now - open.InTime, TimeSpan.Zero, TimeSpan.FromMinutes(1));
-            var due = CrossLocalNotifications.Current.Scheduled.OrderBy(n => n.Id).Select(n => (n.Id, Math.Round((n.NotifyTime - open.InTime).TotalHours)));
-            Assert.Equal(new[] { (101, 7.0), (102, 8.0) }, due);
+            var due = CrossLocalNotifications.Current.Scheduled.OrderBy(n => n.Id).Select(n => (n.Id, Math.Round((n.NotifyTime - open.InTime).TotalHours, 1)));
+            Assert.Equal(new[] { (101, 7.5), (102, 7.0) }, due);
             Assert.Matches(@"So far today\n00:00:0[1-4]\n", phone.Act("wait 1.5"));
 
             Assert.Contains("Alert: Message: Are you done for today? [Yes] [No]", phone.Act("tap outBtn"));
@@ -174,6 +177,9 @@ namespace TimeInOffice.Tests
             phone.Go("Settings");
             Assert.Contains("entName = Ann\nWorking hours per week\n[2] entWorkingHours = 40\nMinimum Working hours per day\n[3] entMinimumWorkingHours = 8", phone.Screen);
             phone.Act("type entWorkingHours");
+            Assert.Contains("Please enter a valid number of working hours.", phone.Act("tap Save"));
+            phone.Act("answer OK");
+            phone.Act("type entWorkingHours forty");
             Assert.Contains("Please enter a valid number of working hours.", phone.Act("tap Save"));
             phone.Act("answer OK");
             Assert.Equal("40", SecureStorage.GetAsync("workingHours").Result);

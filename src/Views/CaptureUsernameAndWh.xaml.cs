@@ -14,7 +14,7 @@ namespace TimeInOffice.Views
         }
 
         /// <summary>
-        /// Checks stop at the first empty field, so one tap shows at most one warning.
+        /// Checks stop at the first field that is empty or, for the hours, not a number, so one tap shows at most one warning.
         /// </summary>
         async void Handle_Clicked(object sender, System.EventArgs e)
         {
@@ -24,13 +24,13 @@ namespace TimeInOffice.Views
                 return;
             }
 
-            if (string.IsNullOrEmpty(entWorkingHours.Text))
+            if (!double.TryParse(entWorkingHours.Text, out _))
             {
                 await DisplayAlert("Warning!", "Please enter a valid number of working hours.", "OK");
                 return;
             }
 
-            if (string.IsNullOrEmpty(entMinWorkingHours.Text))
+            if (!double.TryParse(entMinWorkingHours.Text, out _))
             {
                 await DisplayAlert("Warning!", "Please enter a valid number of minimum working hours.", "OK");
                 return;

@@ -62,8 +62,8 @@ namespace TimeInOffice.Views
                 _viewModel.ImInTapped();
                 GlobleVariables.IsExited = false;
                 string minWorkPerDay = await SecureStorage.GetAsync("minimumworkingHours");
-                int workingHours = (int.Parse(await SecureStorage.GetAsync("workingHours"))/5);
-                CrossLocalNotifications.Current.Show("Hello TIO", "You have completed " + minWorkPerDay +" hours so far today!", 101, DateTime.Now.AddHours(int.Parse(minWorkPerDay)));
+                int workingHours = (int)(double.Parse(await SecureStorage.GetAsync("workingHours"))/5);
+                CrossLocalNotifications.Current.Show("Hello TIO", "You have completed " + minWorkPerDay +" hours so far today!", 101, DateTime.Now.AddHours(double.Parse(minWorkPerDay)));
                 CrossLocalNotifications.Current.Show("Hello TIO", "You have completed " + workingHours.ToString() + " hours so far today!", 102, DateTime.Now.AddHours(workingHours));
             }
             else

@@ -21,12 +21,12 @@ namespace TimeInOffice.Views
                 await DisplayAlert("Warning!", "Please enter a valid name.", "OK");
                 return;
             }
-            if (string.IsNullOrEmpty(entWorkingHours.Text))
+            if (!double.TryParse(entWorkingHours.Text, out _))
             {
                 await DisplayAlert("Warning!", "Please enter a valid number of working hours.", "OK");
                 return;
             }
-            if (string.IsNullOrEmpty(entMinimumWorkingHours.Text))
+            if (!double.TryParse(entMinimumWorkingHours.Text, out _))
             {
                 await DisplayAlert("Warning!", "Please enter a valid number of minimum working hours.", "OK");
                 return;
