@@ -48,7 +48,8 @@ namespace TimeInOffice.Tests
         [Fact]
         public void HomeCountsOnlyThisWeeksClosedLogs()
         {
-            var phone = Install(logs: new[] { Log(Today.AddHours(1), Today.AddHours(3)), Log(Today.AddDays(-7).AddHours(1), Today.AddDays(-7).AddHours(6)) });
+            var lastYear = Enumerable.Range(1, 400).Select(d => Today.AddDays(-d)).First(d => d.Year < Today.Year && ThisWeek(d));
+            var phone = Install(logs: new[] { Log(Today.AddHours(1), Today.AddHours(3)), Log(Today.AddDays(-7).AddHours(1), Today.AddDays(-7).AddHours(6)), Log(lastYear.AddHours(1), lastYear.AddHours(4)) });
             Assert.Contains("! Ann\n" + Day(DateTime.Now), phone.Screen);
             Assert.Contains("Completed in this week\n02:00\nRemaining in this week\n38:00", phone.Screen);
             Assert.Contains("Pending for this week: 95%\nCompleted in this week: 5%", phone.Screen);

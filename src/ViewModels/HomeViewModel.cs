@@ -67,7 +67,7 @@ namespace TimeInOffice.ViewModels
                 int timeLogWeek = cal.GetWeekOfYear(timeRecord.InTime,
                                          myCalendarWeekRule,
                                          myFirstDOW);
-                if (wn == timeLogWeek)
+                if (wn == timeLogWeek && timeRecord.InTime.Year == DateTime.Now.Year)
                 {
                     if (MinValue != timeRecord.InTime && MinValue != timeRecord.OutTime)
                     {
