@@ -137,20 +137,20 @@ namespace TimeInOffice.Tests
         public void SwipedRowsEditAndDeleteTheirDay()
         {
             var day = Today.AddDays(-1);
-            var phone = Install(logs: Log(day.AddHours(9), day.AddHours(17)));
+            var phone = Install(logs: new[] { Log(day.AddHours(9), day.AddHours(17)), Log(day.AddHours(18), day.AddHours(19)) });
             phone.Go("Working history");
             phone.Act($"swipe {phone.Number(Day(day))} left");
             phone.Act($"tap {phone.Number("\uf303")}");
             Assert.Contains("Edit in / out time", phone.Screen);
             Assert.Contains("selectedInTime = 09:00", phone.Screen);
             phone.Act("set selectedInTime 08:00");
-            Assert.Contains(Day(day) + "  09:00", phone.Act("tap Save"));
+            Assert.Contains(Day(day) + "  10:00", phone.Act("tap Save"));
 
             phone.Act($"swipe {phone.Number(Day(day))} right");
             phone.Act($"tap {phone.Number("\uf1f8")}");
             Assert.Contains("Do you want to delete this record?", phone.Screen);
             Assert.Contains(Day(day), phone.Act("answer No"));
-            Assert.Equal(day.AddHours(8), App.Database.GetAllTimeLogs().Result.Single().InTime);
+            Assert.Equal(day.AddHours(8), App.Database.GetAllTimeLogs().Result.First().InTime);
 
             phone.Act($"swipe {phone.Number(Day(day))} right");
             phone.Act($"tap {phone.Number("\uf1f8")}");

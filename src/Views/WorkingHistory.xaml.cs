@@ -111,8 +111,8 @@ namespace TimeInOffice.Views
             if (await DisplayAlert("Confirm", "Do you want to delete this record?", "Yes", "No")) {
                 TapGestureRecognizer tapGestureRecognizer = (TapGestureRecognizer)((Label)sender).GestureRecognizers[0];
                 var log = (WorkHistoryModel)tapGestureRecognizer.CommandParameter;
-                TimeLog timeLog = TimeLogs.Find(i => i.InTime.Date.Equals(DateTime.Parse(log.Date).Date));
-                await App.Database.DeleteTimeLog(timeLog);
+                foreach (TimeLog timeLog in TimeLogs.FindAll(i => i.InTime.Date.Equals(DateTime.Parse(log.Date).Date)))
+                    await App.Database.DeleteTimeLog(timeLog);
                 await LoadData();
             }
         }
