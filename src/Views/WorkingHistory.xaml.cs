@@ -94,7 +94,7 @@ namespace TimeInOffice.Views
                     });
                 }
             }
-            itemList.ItemsSource = WorkHistoryList.OrderByDescending(item => item.weekNumber);
+            itemList.ItemsSource = WorkHistoryList.OrderByDescending(item => DateTime.Parse(item.Date).Year).ThenByDescending(item => item.weekNumber);
         }
 
         async void Edit(System.Object sender, System.EventArgs e)
