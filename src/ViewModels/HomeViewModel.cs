@@ -36,6 +36,7 @@ namespace TimeInOffice.ViewModels
         double totalWeek;
         double avgForWeek;
         List<TimeLog> timeLogs = new List<TimeLog>();
+        int timerRuns;
         public HomeViewModel()
         {
             Today();
@@ -279,6 +280,7 @@ namespace TimeInOffice.ViewModels
         }
         public async Task TotalTimer()
         {
+            int run = ++timerRuns;
             TimeLog LatestInTime = await App.Database.GetLastTimeLog();
             InTime = LatestInTime.InTime.ToString("hh:mm tt");
             double totalWeekInMinutes = (double.Parse(toDo) * 60);
@@ -293,7 +295,7 @@ namespace TimeInOffice.ViewModels
                 await Task.Delay(1000);
                 updateChart(timesp);
             }
-            while (!GlobleVariables.IsExited);
+            while (!GlobleVariables.IsExited && run == timerRuns);
             var toast = DependencyService.Get<Plugin.Toasts.IToastNotificator>();
             var options = new Plugin.Toasts.NotificationOptions
             {
