@@ -239,12 +239,12 @@ namespace TimeInOffice.ViewModels
         }
         internal async void ImInTapped()
         {
-            TimeLog temp1 = new TimeLog
+            TimeLog timeLog = new TimeLog
             {
                 InTime = DateTime.Now,
                 DateOnly = DateTime.Now.Date.ToString()
             };
-            await App.Database.SaveTimeLog(temp1);
+            await App.Database.SaveTimeLog(timeLog);
             StatCounting();
         }
         internal void ImOutTapped()
@@ -254,22 +254,22 @@ namespace TimeInOffice.ViewModels
         private async void Today()
         {
             DateTimeNow = DateTime.Now.ToString("ddd, dd MMM yyy");
-            int Now = DateTime.Now.Hour;
+            int hour = DateTime.Now.Hour;
             var username = await SecureStorage.GetAsync("username");            
             username = username ?? "";
-            if (Now >= 2 && Now < 12)
+            if (hour >= 2 && hour < 12)
             {
                 Greeting = "Good Morning! " + username;
             }
-            else if (Now >= 12 && Now < 16)
+            else if (hour >= 12 && hour < 16)
             {
                 Greeting = "Good Afternoon! " + username;
             }
-            else if (Now >= 16 && Now < 19)
+            else if (hour >= 16 && hour < 19)
             {
                 Greeting = "Good Evening! " + username;
             }
-            else if (Now >= 19 && Now < 23)
+            else if (hour >= 19 && hour < 23)
             {
                 Greeting = "Good Night! " + username;
             }

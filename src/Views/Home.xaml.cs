@@ -31,11 +31,11 @@ namespace TimeInOffice.Views
         {
             try
             {
-                var li = await App.Database.GetAllTimeLogs();
-                if (li.Count > 0)
+                var timeLogs = await App.Database.GetAllTimeLogs();
+                if (timeLogs.Count > 0)
                 {
-                    var li1= await App.Database.GetLastTimeLog();
-                    if(DateTime.MinValue == li1.OutTime)
+                    var lastTimeLog= await App.Database.GetLastTimeLog();
+                    if(DateTime.MinValue == lastTimeLog.OutTime)
                     {
                         GlobleVariables.IsExited = false;
                     }

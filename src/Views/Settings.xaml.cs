@@ -42,11 +42,11 @@ namespace TimeInOffice.Views
         {
             var name = await SecureStorage.GetAsync("username");
             var wh = await SecureStorage.GetAsync("workingHours");
-            var c = await SecureStorage.GetAsync("minimumworkingHours");
+            var minimumWorkingHours = await SecureStorage.GetAsync("minimumworkingHours");
 
             entName.Text = name != null ? name : string.Empty;
             entWorkingHours.Text = wh != null ? wh : string.Empty;
-            entMinimumWorkingHours.Text = c != null ? c : string.Empty ;
+            entMinimumWorkingHours.Text = minimumWorkingHours != null ? minimumWorkingHours : string.Empty ;
         }
     }
 }
