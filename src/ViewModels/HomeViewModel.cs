@@ -63,16 +63,16 @@ namespace TimeInOffice.ViewModels
             int wn = cal.GetWeekOfYear(DateTime.Now,
                                          myCalendarWeekRule,
                                          myFirstDOW);
-            foreach (var timeRecord in timeLogs)
+            foreach (var timeLog in timeLogs)
             {
-                int timeLogWeek = cal.GetWeekOfYear(timeRecord.InTime,
+                int timeLogWeek = cal.GetWeekOfYear(timeLog.InTime,
                                          myCalendarWeekRule,
                                          myFirstDOW);
-                if (wn == timeLogWeek && timeRecord.InTime.Year == DateTime.Now.Year)
+                if (wn == timeLogWeek && timeLog.InTime.Year == DateTime.Now.Year)
                 {
-                    if (MinValue != timeRecord.InTime && MinValue != timeRecord.OutTime)
+                    if (MinValue != timeLog.InTime && MinValue != timeLog.OutTime)
                     {
-                        weeklyTotal = Convert.ToInt32(timeRecord.OutTime.Subtract(timeRecord.InTime).TotalMinutes) + (weeklyTotal);
+                        weeklyTotal = Convert.ToInt32(timeLog.OutTime.Subtract(timeLog.InTime).TotalMinutes) + (weeklyTotal);
                     }
                 }
             }

@@ -35,8 +35,8 @@ namespace TimeInOffice.Views
 
             if (okCancel == true)
             {
-                var btn = ((ImageButton)sender).CommandParameter;
-                TimeRecord item = await App.Database.GetItemAsyncById((int)btn);
+                var id = ((ImageButton)sender).CommandParameter;
+                TimeRecord item = await App.Database.GetItemAsyncById((int)id);
                 await App.Database.DeleteItemAsync(item);
                 LoadData();
             }
@@ -44,7 +44,7 @@ namespace TimeInOffice.Views
 
         private async void Edit_Clicked(object sender, EventArgs e)
         {
-            var btn = ((ImageButton)sender).CommandParameter;
+            var id = ((ImageButton)sender).CommandParameter;
         }
     }
 }

@@ -56,14 +56,14 @@ namespace TimeInOffice.Views
             await OrderData(filteredList);
         }
 
-        private async System.Threading.Tasks.Task OrderData(List<TimeLog> _timeRecordList)
+        private async System.Threading.Tasks.Task OrderData(List<TimeLog> timeLogList)
         {
             WorkHistoryList = new List<WorkHistoryModel>();
             System.Globalization.Calendar cal = cultureInfo.Calendar;
 
-            if (_timeRecordList.Count > 0)
+            if (timeLogList.Count > 0)
             { 
-                List<List<TimeLog>> lists = _timeRecordList.GroupBy(u => u.InTime.Date).Select(grp => grp.ToList()).ToList();
+                List<List<TimeLog>> lists = timeLogList.GroupBy(u => u.InTime.Date).Select(grp => grp.ToList()).ToList();
                 var CalWeekRule = cultureInfo.DateTimeFormat.CalendarWeekRule;
                 var FirstDayOfWeek = cultureInfo.DateTimeFormat.FirstDayOfWeek;
                 int weekNumber = 0;
