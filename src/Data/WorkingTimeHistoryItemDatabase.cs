@@ -38,8 +38,7 @@ namespace TimeInOffice.Data
 
         public Task<TimeRecord> GetRecentIn()
         {
-            var _latestIn = database.Table<TimeRecord>().Where(i => i.inorout == "In").OrderByDescending(i => i.datetime).FirstOrDefaultAsync();
-            return _latestIn;
+            return database.Table<TimeRecord>().Where(i => i.inorout == "In").OrderByDescending(i => i.datetime).FirstOrDefaultAsync();
         }
         public Task UpdateItemAsyncById(TimeRecord timeRecord)
         {
@@ -48,8 +47,7 @@ namespace TimeInOffice.Data
 
         public Task<TimeRecord> GetRecentOut()
         {
-            var _latestOut = database.Table<TimeRecord>().Where(i => i.inorout == "Out").OrderByDescending(i => i.datetime).FirstOrDefaultAsync();
-            return _latestOut;
+            return database.Table<TimeRecord>().Where(i => i.inorout == "Out").OrderByDescending(i => i.datetime).FirstOrDefaultAsync();
         }
 
         public Task<int> SaveItemAsync(TimeRecord item)
@@ -87,8 +85,7 @@ namespace TimeInOffice.Data
         public Task<TimeLog> GetLastTimeLog()
         {
             DateTime MinValue = DateTime.MinValue;
-            var _latest = database.Table<TimeLog>().Where(i => i.InTime != MinValue && i.OutTime == MinValue).OrderByDescending(j => j.Id).FirstOrDefaultAsync();
-            return _latest;
+            return database.Table<TimeLog>().Where(i => i.InTime != MinValue && i.OutTime == MinValue).OrderByDescending(j => j.Id).FirstOrDefaultAsync();
         }
 
     }

@@ -36,9 +36,8 @@ namespace TimeInOffice.Views
         
         private async System.Threading.Tasks.Task LoadData()
         {
-            List<TimeLog> list = await App.Database.GetAllTimeLogs();
-            TimeLogs = list;
-            await OrderData(list);
+            TimeLogs = await App.Database.GetAllTimeLogs();
+            await OrderData(TimeLogs);
         }
 
         async void Handle_Clicked(object sender, System.EventArgs e)
