@@ -32,7 +32,7 @@ namespace TimeInOffice.ViewModels
         DateTime MinValue = DateTime.MinValue;
         private List<TimeRecord> _timeRecordList = new List<TimeRecord>();
         TimeSpan tp;
-        string toDo;
+        string workingHours;
         double totalWeek;
         double avgForWeek;
         List<TimeLog> timeLogs = new List<TimeLog>();
@@ -58,8 +58,8 @@ namespace TimeInOffice.ViewModels
             DayOfWeek myFirstDOW = cultureInfo.DateTimeFormat.FirstDayOfWeek;
 
             timeLogs = await App.Database.GetAllTimeLogs();
-            toDo = await SecureStorage.GetAsync("workingHours");            
-            avgForWeek = (Convert.ToDouble(toDo) / 5 )* 60;
+            workingHours = await SecureStorage.GetAsync("workingHours");            
+            avgForWeek = (Convert.ToDouble(workingHours) / 5 )* 60;
             int wn = cal.GetWeekOfYear(DateTime.Now,
                                          myCalendarWeekRule,
                                          myFirstDOW);
@@ -79,7 +79,7 @@ namespace TimeInOffice.ViewModels
             TimeSpan times = TimeSpan.FromMinutes(weeklyTotal);
             TotalInthisWeek = string.Format("{0:00}:{1:00}", (int)times.TotalHours, times.Minutes);
             totalWeek = weeklyTotal;
-            double completed = (weeklyTotal / (double.Parse(toDo) * 60)) * 100;
+            double completed = (weeklyTotal / (double.Parse(workingHours) * 60)) * 100;
             double pending = 100 - completed;
             if (GlobleVariables.IsExited)
             {
@@ -88,7 +88,7 @@ namespace TimeInOffice.ViewModels
                                 new WorkingAndPendingHoursModel{Hours = completed, Lable="Completed in this week"}
                 };
             }
-            TimeSpan time = TimeSpan.FromMinutes((double.Parse(toDo) * 60) - weeklyTotal);
+            TimeSpan time = TimeSpan.FromMinutes((double.Parse(workingHours) * 60) - weeklyTotal);
             RemainingHours = string.Format("{0:00}:{1:00}", (int)time.TotalHours, time.Minutes);
             IsBusy = false;
         }
@@ -281,12 +281,12 @@ namespace TimeInOffice.ViewModels
         public async Task TotalTimer()
         {
             int run = ++timerRuns;
-            TimeLog LatestInTime = await App.Database.GetLastTimeLog();
-            InTime = LatestInTime.InTime.ToString("hh:mm tt");
-            double totalWeekInMinutes = (double.Parse(toDo) * 60);
+            TimeLog lastTimeLog = await App.Database.GetLastTimeLog();
+            InTime = lastTimeLog.InTime.ToString("hh:mm tt");
+            double totalWeekInMinutes = (double.Parse(workingHours) * 60);
             do
             {
-                var timesp = DateTime.Now.Subtract(LatestInTime.InTime);
+                var timesp = DateTime.Now.Subtract(lastTimeLog.InTime);
                 TotalTime = string.Format("{0:00}:{1:00}:{2:00}", (int)timesp.TotalHours, timesp.Minutes, timesp.Seconds);
                 TimeSpan times = TimeSpan.FromMinutes(totalWeek + timesp.TotalMinutes);
                 TotalInthisWeek = string.Format("{0:00}:{1:00}", (int)times.TotalHours, times.Minutes);
@@ -320,11 +320,11 @@ namespace TimeInOffice.ViewModels
             IsBusy = true;
             DateTime outtime = DateTime.Now;
             OutTime = outtime.ToString("hh:mm tt");
-            TimeLog LatestInTime = await App.Database.GetLastTimeLog();
-            tp = outtime.Subtract(LatestInTime.InTime);
+            TimeLog lastTimeLog = await App.Database.GetLastTimeLog();
+            tp = outtime.Subtract(lastTimeLog.InTime);
             TotalTime = string.Format("{0:00}:{1:00}", (int)tp.TotalHours, tp.Minutes);
-            LatestInTime.OutTime = outtime;
-            await App.Database.UpdateTimeLog(LatestInTime);
+            lastTimeLog.OutTime = outtime;
+            await App.Database.UpdateTimeLog(lastTimeLog);
             GlobleVariables.IsExited = true;
             await LoadData();
         }
